@@ -1,4 +1,5 @@
-using LTools.Common;
+using Serialization = LTools.Common.Model.Serialization;
+using Studio = LTools.Common.Model.Studio;
 using LTools.Common.Helpers;
 using LTools.Common.Model;
 using LTools.Common.UIElements;

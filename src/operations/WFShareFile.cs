@@ -1,5 +1,6 @@
 using Google.Apis.Drive.v3.Data;
-using LTools.Common;
+using Serialization = LTools.Common.Model.Serialization;
+using Studio = LTools.Common.Model.Studio;
 using LTools.Common.Helpers;
 using LTools.Common.Model;
 using LTools.Common.UIElements;

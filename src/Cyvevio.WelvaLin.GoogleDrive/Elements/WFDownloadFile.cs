@@ -10,6 +10,7 @@ using LTools.SDK.Helper;
 using Cyvevio.WelvaLin.GoogleDrive.GoogleApi;
 using Cyvevio.WelvaLin.GoogleDrive.Properties;
 using Cyvevio.WelvaLin.GoogleDrive.Views;
+using WFHelper = LTools.Common.Helpers.WFHelper;
 
 namespace Cyvevio.WelvaLin.GoogleDrive.Elements
 {

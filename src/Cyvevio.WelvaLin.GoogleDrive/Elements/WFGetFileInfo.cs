@@ -11,6 +11,7 @@ using LTools.SDK.Helper;
 using Cyvevio.WelvaLin.GoogleDrive.GoogleApi;
 using Cyvevio.WelvaLin.GoogleDrive.Properties;
 using Cyvevio.WelvaLin.GoogleDrive.Views;
+using WFHelper = LTools.Common.Helpers.WFHelper;
 
 namespace Cyvevio.WelvaLin.GoogleDrive.Elements
 {
@@ -114,7 +115,7 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             {
                 GoogleDriveInst driveInst = GetContainerOfType<WFGoogleDriveScope>(this.WFContainer)?.GDrive;
                 var file = driveInst.GetFileInfo(fileIdResolve, TeamDrive);
-                WFHelper.SetVariableValue(Variable, file, sd);
+                LTools.SDK.Helper.WFHelper.SetVariableValue(Variable, file, sd);
                 ExecutionResult res = new ExecutionResult {IsSuccess = true, SuccessMessage = Properties.WFGetFileInfo.MSG_SUCCESS};
                 return res;
             }

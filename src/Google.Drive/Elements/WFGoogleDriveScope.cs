@@ -1,11 +1,9 @@
-using LTools.Common.Emit;
 using LTools.Common.Helpers;
 using LTools.Common.Model;
 using LTools.Common.Model.Serialization;
 using LTools.Common.Model.Studio;
 using LTools.Common.UIElements;
 using LTools.SDK;
-using LTools.UI;
 using Cyvevio.WelvaLin.GoogleDrive.Controls;
 using Cyvevio.WelvaLin.GoogleDrive.GoogleApi;
 using Cyvevio.WelvaLin.GoogleDrive.Model;

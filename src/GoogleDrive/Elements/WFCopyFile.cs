@@ -1,6 +1,5 @@
 using Google.Apis.Drive.v3.Data;
 using LTools.Common.Helpers;
-using LTools.Common.Logging;
 using LTools.Common.Model;
 using LTools.Common.Model.Serialization;
 using LTools.Common.Model.Studio;
