@@ -74,11 +74,13 @@ namespace Google.Apis.Drive.v3
     {
         public class GetRequest : DriveRequest<Data.File>
         {
+            internal string FileId;
+
             public string Fields { get; set; }
 
             public IDownloadProgress DownloadWithStatus(System.IO.Stream stream) => Progress.Of(() =>
             {
-                var content = DriveService.Find(Execute().Id).Content;
+                var content = DriveService.Find(FileId).Content;
                 stream.Write(content, 0, content.Length);
                 return content.Length;
             });
@@ -111,7 +113,7 @@ namespace Google.Apis.Drive.v3
 
         public MediaUpload Create(Data.File body, System.IO.Stream stream, string contentType) => new MediaUpload { Run = () => Put(body, Read(stream), contentType) };
 
-        public GetRequest Get(string fileId) => new GetRequest { Run = () => DriveService.Copy(DriveService.Find(fileId).File) };
+        public GetRequest Get(string fileId) => new GetRequest { FileId = fileId, Run = () => DriveService.Copy(DriveService.Find(fileId).File) };
 
         public DriveRequest<Data.File> Copy(Data.File body, string fileId) => new DriveRequest<Data.File>
         {

@@ -1,6 +1,5 @@
 // Stand-in for the RPA host's SDK (LTools.SDK.*): the component and container bases that the plug-in's
 // activities derive from, with the host's plain part of running them.
-using LTools.Common.Helpers;
 using LTools.Common.Model;
 using LTools.Common.UIElements;
 using System;
@@ -40,7 +39,7 @@ namespace LTools.SDK
         /// <summary>The container that holds this activity.</summary>
         public IWFContainer WFContainer { get; private set; }
 
-        protected CyvevioComponent(IWFContainer container) { WFContainer = container; }
+        protected CyvevioComponent(IWFContainer container) { }
 
         protected void InitClass(IWFContainer container)
         {
