@@ -177,6 +177,7 @@ namespace Google.Apis.Drive.v3
         {
             var file = DriveService.Copy(body);
             file.Id = DriveService.NewId();
+            file.Name = file.Name ?? "Untitled";
             file.MimeType = file.MimeType ?? contentType ?? "application/octet-stream";
             file.Parents = (file.Parents ?? new List<string>()).Select(p => DriveService.Find(p).File.Id).ToList();
             DriveService.Drive.Add(new Item { File = file, Content = content });
