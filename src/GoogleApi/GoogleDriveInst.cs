@@ -124,7 +124,7 @@ namespace Cyvevio.WelvaLin.GoogleDrive.GoogleApi
             if (!string.IsNullOrEmpty(parentId))
             {
                 request.AddParents = parentId;
-                request.RemoveParents = string.Join(",", GetFileInfo(fileId, teamDrive).Parents);
+                request.RemoveParents = string.Join(",", GetFileInfo(fileId, teamDrive).Parents ?? new List<string>());
             }
             request.Execute();
         }

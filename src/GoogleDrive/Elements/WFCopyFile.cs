@@ -207,7 +207,7 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
                     result.Items.Add(new ValidationResult.ValidationItem
                     {
                         PropertyName = Strings.PROP_FILENAME_NAME,
-                        Error = Strings.ERR_NOFILEID
+                        Error = Cyvevio.WelvaLin.GoogleDrive.Properties.WFCopyFile.ERR_NOFILENAME
                     });
                 }
             }
