@@ -101,53 +101,54 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             CyvevioComponent<WFCopyFileBase>.sdkComponentName = Cyvevio.WelvaLin.GoogleDrive.Properties.WFCopyFile.PROP_NAME;
             CyvevioComponent<WFCopyFileBase>.sdkComponentIcon = GoogleDriveInst.CIcon;
             CyvevioComponent<WFCopyFileBase>.sdkComponentHelpUrl = new Uri(new Uri(WFElementBase.HELP_URL_ROOT), "g_elements/el_extra/welvalin/els_googledrive/el_copyfile").ToString();
-            List<WFHelper.PropertiesItem> propertiesItemList = new List<WFHelper.PropertiesItem>();
-            List<WFHelper.PropertiesItem> pInfo1 = propertiesItemList;
-            WFHelper.PropertiesItem propertiesItem1 = new WFHelper.PropertiesItem();
-            propertiesItem1.PropName = "FileId";
-            propertiesItem1.PropertyType = WFHelper.PropertiesItem.PropertyTypes.String;
-            propertiesItem1.EditorType = ScriptEditorTypes.None;
-            propertiesItem1.DataType = typeof(string);
-            propertiesItem1.ToolTip = Strings.PROP_FILEID_TOOLTIP;
-            propertiesItem1.IsReadOnly = false;
-            pInfo1.Add(propertiesItem1);
-            List<WFHelper.PropertiesItem> pInfo2 = propertiesItemList;
-            var propertiesItem2 = new WFHelper.PropertiesItem();
-            propertiesItem2.PropName = "FileName";
-            propertiesItem2.PropertyType = WFHelper.PropertiesItem.PropertyTypes.String;
-            propertiesItem2.EditorType = ScriptEditorTypes.None;
-            propertiesItem2.DataType = typeof(string);
-            propertiesItem2.ToolTip = Strings.PROP_FILENAME_TOOLTIP;
-            propertiesItem2.IsReadOnly = false;
-            pInfo2.Add(propertiesItem2);
-            List<WFHelper.PropertiesItem> pInfo3 = propertiesItemList;
-            var propertiesItem3 = new WFHelper.PropertiesItem();
-            propertiesItem3.PropName = "ParentId";
-            propertiesItem3.PropertyType = WFHelper.PropertiesItem.PropertyTypes.String;
-            propertiesItem3.EditorType = ScriptEditorTypes.None;
-            propertiesItem3.DataType = typeof(string);
-            propertiesItem3.ToolTip = Strings.PROP_PARENTID_TOOLTIP;
-            propertiesItem3.IsReadOnly = false;
-            pInfo3.Add(propertiesItem3);
-            List<WFHelper.PropertiesItem> pInfo4 = propertiesItemList;
-            var propertiesItem4 = new WFHelper.PropertiesItem();
-            propertiesItem4.PropName = "TeamDrive";
-            propertiesItem4.PropertyType = WFHelper.PropertiesItem.PropertyTypes.Bool;
-            propertiesItem4.EditorType = ScriptEditorTypes.None;
-            propertiesItem4.DataType = typeof(bool);
-            propertiesItem4.ToolTip = Strings.PROP_TEAMDRIVES_TOOLTIP;
-            propertiesItem4.IsReadOnly = false;
-            pInfo4.Add(propertiesItem4);
-            List<WFHelper.PropertiesItem> pInfo5 = propertiesItemList;
-            var propertiesItem5 = new WFHelper.PropertiesItem();
-            propertiesItem5.PropName = "Variable";
-            propertiesItem5.PropertyType = WFHelper.PropertiesItem.PropertyTypes.Variable;
-            propertiesItem5.EditorType = ScriptEditorTypes.None;
-            propertiesItem5.DataType = typeof(string);
-            propertiesItem5.ToolTip = Cyvevio.WelvaLin.GoogleDrive.Properties.WFCopyFile.PROP_VARIABLE_TOOLTIP;
-            propertiesItem5.IsReadOnly = false;
-            pInfo5.Add(propertiesItem5);
-            CyvevioComponent<WFCopyFileBase>.sdkProperties = propertiesItemList;
+            CyvevioComponent<WFCopyFileBase>.sdkProperties = new List<WFHelper.PropertiesItem>
+            {
+                new WFHelper.PropertiesItem
+                {
+                    PropName = "FileId",
+                    PropertyType = WFHelper.PropertiesItem.PropertyTypes.String,
+                    EditorType = ScriptEditorTypes.None,
+                    DataType = typeof(string),
+                    ToolTip = Strings.PROP_FILEID_TOOLTIP,
+                    IsReadOnly = false,
+                },
+                new WFHelper.PropertiesItem
+                {
+                    PropName = "FileName",
+                    PropertyType = WFHelper.PropertiesItem.PropertyTypes.String,
+                    EditorType = ScriptEditorTypes.None,
+                    DataType = typeof(string),
+                    ToolTip = Strings.PROP_FILENAME_TOOLTIP,
+                    IsReadOnly = false,
+                },
+                new WFHelper.PropertiesItem
+                {
+                    PropName = "ParentId",
+                    PropertyType = WFHelper.PropertiesItem.PropertyTypes.String,
+                    EditorType = ScriptEditorTypes.None,
+                    DataType = typeof(string),
+                    ToolTip = Strings.PROP_PARENTID_TOOLTIP,
+                    IsReadOnly = false,
+                },
+                new WFHelper.PropertiesItem
+                {
+                    PropName = "TeamDrive",
+                    PropertyType = WFHelper.PropertiesItem.PropertyTypes.Bool,
+                    EditorType = ScriptEditorTypes.None,
+                    DataType = typeof(bool),
+                    ToolTip = Strings.PROP_TEAMDRIVES_TOOLTIP,
+                    IsReadOnly = false,
+                },
+                new WFHelper.PropertiesItem
+                {
+                    PropName = "Variable",
+                    PropertyType = WFHelper.PropertiesItem.PropertyTypes.Variable,
+                    EditorType = ScriptEditorTypes.None,
+                    DataType = typeof(string),
+                    ToolTip = Cyvevio.WelvaLin.GoogleDrive.Properties.WFCopyFile.PROP_VARIABLE_TOOLTIP,
+                    IsReadOnly = false,
+                },
+            };
             InitClass(container);
         }
 
@@ -183,8 +184,8 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             }
 
             var googleDriveScope = new WFGoogleDriveScope(container);
-            googleDriveScope.AddComponent((IWFComponent)new WFCopyFile(googleDriveScope), null);
-            return (IWFComponent)googleDriveScope;
+            googleDriveScope.AddComponent(new WFCopyFile(googleDriveScope), null);
+            return googleDriveScope;
         }
 
         public override ValidationResult Validate()

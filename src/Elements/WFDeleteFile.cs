@@ -57,26 +57,27 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             CyvevioComponent<WFDeleteFileBase>.sdkComponentName = Cyvevio.WelvaLin.GoogleDrive.Properties.WFDeleteFile.PROP_NAME;
             CyvevioComponent<WFDeleteFileBase>.sdkComponentIcon = GoogleDriveInst.CIcon;
             CyvevioComponent<WFDeleteFileBase>.sdkComponentHelpUrl = new Uri(new Uri(WFElementBase.HELP_URL_ROOT), "g_elements/el_extra/welvalin/els_googledrive/el_deletefile").ToString();
-            List<WFHelper.PropertiesItem> propertiesItemList = new List<WFHelper.PropertiesItem>();
-            List<WFHelper.PropertiesItem> pInfo1 = propertiesItemList;
-            WFHelper.PropertiesItem propertiesItem1 = new WFHelper.PropertiesItem();
-            propertiesItem1.PropName = "FileId";
-            propertiesItem1.PropertyType = WFHelper.PropertiesItem.PropertyTypes.String;
-            propertiesItem1.EditorType = ScriptEditorTypes.None;
-            propertiesItem1.DataType = typeof(string);
-            propertiesItem1.ToolTip = Strings.PROP_FILEID_TOOLTIP;
-            propertiesItem1.IsReadOnly = false;
-            pInfo1.Add(propertiesItem1);
-            List<WFHelper.PropertiesItem> pInfo2 = propertiesItemList;
-            WFHelper.PropertiesItem propertiesItem2 = new WFHelper.PropertiesItem();
-            propertiesItem2.PropName = "TeamDrive";
-            propertiesItem2.PropertyType = WFHelper.PropertiesItem.PropertyTypes.Bool;
-            propertiesItem2.EditorType = ScriptEditorTypes.None;
-            propertiesItem2.DataType = typeof(bool);
-            propertiesItem2.ToolTip = Strings.PROP_TEAMDRIVES_TOOLTIP;
-            propertiesItem2.IsReadOnly = false;
-            pInfo2.Add(propertiesItem2);
-            CyvevioComponent<WFDeleteFileBase>.sdkProperties = propertiesItemList;
+            CyvevioComponent<WFDeleteFileBase>.sdkProperties = new List<WFHelper.PropertiesItem>
+            {
+                new WFHelper.PropertiesItem
+                {
+                    PropName = "FileId",
+                    PropertyType = WFHelper.PropertiesItem.PropertyTypes.String,
+                    EditorType = ScriptEditorTypes.None,
+                    DataType = typeof(string),
+                    ToolTip = Strings.PROP_FILEID_TOOLTIP,
+                    IsReadOnly = false,
+                },
+                new WFHelper.PropertiesItem
+                {
+                    PropName = "TeamDrive",
+                    PropertyType = WFHelper.PropertiesItem.PropertyTypes.Bool,
+                    EditorType = ScriptEditorTypes.None,
+                    DataType = typeof(bool),
+                    ToolTip = Strings.PROP_TEAMDRIVES_TOOLTIP,
+                    IsReadOnly = false,
+                },
+            };
             InitClass(container);
         }
 
@@ -109,8 +110,8 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             }
 
             var googleDriveScope = new WFGoogleDriveScope(container);
-            googleDriveScope.AddComponent((IWFComponent)new WFDeleteFile(googleDriveScope), null);
-            return (IWFComponent)googleDriveScope;
+            googleDriveScope.AddComponent(new WFDeleteFile(googleDriveScope), null);
+            return googleDriveScope;
         }
 
         public override ValidationResult Validate()
