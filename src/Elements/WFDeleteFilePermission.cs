@@ -126,10 +126,9 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             var pid = GetPropertyValue<string>(PermissionId, nameof(PermissionId), sd);
             try
             {
-                var g = GetContainerOfType<WFGoogleDriveScope>(WFContainer);
-                var gj = g?.GDrive;
+                var googleDriveInst = GetContainerOfType<WFGoogleDriveScope>(WFContainer)?.GDrive;
 
-                gj.DeleteFilePermissions(fid, pid, TeamDrive);
+                googleDriveInst.DeleteFilePermissions(fid, pid, TeamDrive);
 
                 return new ExecutionResult
                 {
@@ -159,9 +158,9 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
         {
             if (GetContainerOfType<WFGoogleDriveScope>(container) == null)
             {
-                var ok = new WFGoogleDriveScope(container);
-                ok.AddComponent(new WFDeleteFilePermission(ok), null);
-                return ok;
+                var googleDriveScope = new WFGoogleDriveScope(container);
+                googleDriveScope.AddComponent(new WFDeleteFilePermission(googleDriveScope), null);
+                return googleDriveScope;
             }
             else
             {

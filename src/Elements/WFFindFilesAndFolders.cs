@@ -180,10 +180,9 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             var maxResult = GetPropertyValue(Max, nameof(Max), sd) as int?;
             try
             {
-                var g = GetContainerOfType<WFGoogleDriveScope>(WFContainer);
-                var gj = g?.GDrive;
+                var googleDriveInst = GetContainerOfType<WFGoogleDriveScope>(WFContainer)?.GDrive;
 
-                var result = gj.FindFilesAndFolders(q, maxResult ?? 10, TeamDrive);
+                var result = googleDriveInst.FindFilesAndFolders(q, maxResult ?? 10, TeamDrive);
 
                 LTools.SDK.Helper.WFHelper.SetVariableValue(Variable, result, sd);
                 LTools.SDK.Helper.WFHelper.SetVariableValue(Vfirst, result.FirstOrDefault(), sd);
@@ -216,9 +215,9 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
         {
             if (GetContainerOfType<WFGoogleDriveScope>(container) == null)
             {
-                var ok = new WFGoogleDriveScope(container);
-                ok.AddComponent(new WFFindFilesAndFolders(ok), null);
-                return ok;
+                var googleDriveScope = new WFGoogleDriveScope(container);
+                googleDriveScope.AddComponent(new WFFindFilesAndFolders(googleDriveScope), null);
+                return googleDriveScope;
             }
             else
             {

@@ -126,10 +126,9 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             var fid = GetPropertyValue<string>(FileId, nameof(FileId), sd);
             try
             {
-                var g = GetContainerOfType<WFGoogleDriveScope>(WFContainer);
-                var gj = g?.GDrive;
+                var googleDriveInst = GetContainerOfType<WFGoogleDriveScope>(WFContainer)?.GDrive;
 
-                var perms = gj.GetFilePermissions(fid, TeamDrive);
+                var perms = googleDriveInst.GetFilePermissions(fid, TeamDrive);
                 SetVariableValue<List<Permission>>(Variable, perms, sd);
 
                 return new ExecutionResult
@@ -160,9 +159,9 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
         {
             if (GetContainerOfType<WFGoogleDriveScope>(container) == null)
             {
-                var ok = new WFGoogleDriveScope(container);
-                ok.AddComponent(new WFGetFilePermissions(ok), null);
-                return ok;
+                var googleDriveScope = new WFGoogleDriveScope(container);
+                googleDriveScope.AddComponent(new WFGetFilePermissions(googleDriveScope), null);
+                return googleDriveScope;
             }
             else
             {

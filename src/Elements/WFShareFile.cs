@@ -135,8 +135,8 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             try
             {
                 var gd = GetContainerOfType<WFGoogleDriveScope>(WFContainer)?.GDrive;
-                var udd = gd.ShareFile(fid, GuarType.ToString(), Role.ToString(), email, domain, msg, SendMsg, UseDomainAccess);
-                LTools.SDK.Helper.WFHelper.SetVariableValue(Variable, udd, sd);
+                var permission = gd.ShareFile(fid, GuarType.ToString(), Role.ToString(), email, domain, msg, SendMsg, UseDomainAccess);
+                LTools.SDK.Helper.WFHelper.SetVariableValue(Variable, permission, sd);
 
                 return new ExecutionResult() { IsSuccess = true, SuccessMessage = Properties.WFShareFile.MSG_SUCCESS };
             }

@@ -313,8 +313,8 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             try
             {
                 //Get container.
-                GoogleDriveInst gDriveScope = GetContainerOfType<WFGoogleDriveScope>(this.WFContainer)?.GDrive;
-                Google.Apis.Drive.v3.Data.Permission perm = gDriveScope.UpdateFilePermissions(fileId, permissionId, this.Role.ToString(), domain, this.UseDomainAccess, expTime, this.RemExpTime, this.TeamDrive);
+                GoogleDriveInst googleDriveInst = GetContainerOfType<WFGoogleDriveScope>(this.WFContainer)?.GDrive;
+                Google.Apis.Drive.v3.Data.Permission perm = googleDriveInst.UpdateFilePermissions(fileId, permissionId, this.Role.ToString(), domain, this.UseDomainAccess, expTime, this.RemExpTime, this.TeamDrive);
                 LTools.SDK.Helper.WFHelper.SetVariableValue(this.Variable, perm, sd);
 
                 //return

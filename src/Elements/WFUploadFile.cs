@@ -206,8 +206,8 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Elements
             try
             {
                 //Get container.
-                GoogleDriveInst gDriveScope = GetContainerOfType<WFGoogleDriveScope>(this.WFContainer)?.GDrive;
-                Google.Apis.Drive.v3.Data.File file = gDriveScope.UploadFile(filePath, parentId, this.Update);
+                GoogleDriveInst googleDriveInst = GetContainerOfType<WFGoogleDriveScope>(this.WFContainer)?.GDrive;
+                Google.Apis.Drive.v3.Data.File file = googleDriveInst.UploadFile(filePath, parentId, this.Update);
                 LTools.SDK.Helper.WFHelper.SetVariableValue(this.Variable, file.Id, sd);
 
                 //return
