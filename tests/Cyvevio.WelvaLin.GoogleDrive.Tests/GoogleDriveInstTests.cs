@@ -1,3 +1,4 @@
+using Cyvevio.WelvaLin.GoogleDrive.Elements;
 using Cyvevio.WelvaLin.GoogleDrive.GoogleApi;
 using Google;
 using Google.Apis.Auth.OAuth2.Responses;
@@ -11,7 +12,7 @@ using Xunit;
 
 namespace Cyvevio.WelvaLin.GoogleDrive.Tests
 {
-    /// <summary>The jobs of the activities, through GoogleDriveInst as they call it, signed in as a user who signed in before.</summary>
+    /// <summary>What the activities do, through GoogleDriveInst as they call it, signed in as a user who signed in before.</summary>
     public class GoogleDriveInstTests : IDisposable
     {
         const string Folder = "application/vnd.google-apps.folder";
@@ -28,7 +29,7 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Tests
             Directory.CreateDirectory(dir);
             File.WriteAllText(SecretsPath, "{\"installed\":{\"client_id\":\"id\",\"client_secret\":\"secret\"}}");
             new FileDataStore(TokenPath, true).StoreAsync("user", new TokenResponse { AccessToken = "access", RefreshToken = "refresh", ExpiresInSeconds = 3600, IssuedUtc = DateTime.UtcNow }).Wait();
-            drive.Login(SecretsPath, "user", Scopes, "tests", TokenPath, 10000);
+            drive.Login(SecretsPath, "user", Scopes, "tests", TokenPath, WFGoogleDriveScope.DEFAULT_TO);
         }
 
         public void Dispose() => Directory.Delete(dir, true);
@@ -64,15 +65,15 @@ namespace Cyvevio.WelvaLin.GoogleDrive.Tests
         public void Client_sign_in_uses_the_stored_token()
         {
             var client = new GoogleDriveInst();
-            client.Login("id", "secret", "user", Scopes, "tests", TokenPath, 10000);
+            client.Login("id", "secret", "user", Scopes, "tests", TokenPath, WFGoogleDriveScope.DEFAULT_TO);
             Assert.Equal(Folder, client.CreateFolder("by client", null, null, false).MimeType);
         }
 
         [Fact]
         public void Sign_in_fails_without_the_client_secrets_file_or_the_certificate()
         {
-            Assert.Throws<FileNotFoundException>(() => new GoogleDriveInst().Login(Path.Combine(dir, "missing.json"), "user", Scopes, "tests", TokenPath, 10000));
-            var e = Assert.Throws<ArgumentException>(() => new GoogleDriveInst().Login("robot@example.com", "0BADC0FFEE", Scopes, "tests", 10000));
+            Assert.Throws<FileNotFoundException>(() => new GoogleDriveInst().Login(Path.Combine(dir, "missing.json"), "user", Scopes, "tests", TokenPath, WFGoogleDriveScope.DEFAULT_TO));
+            var e = Assert.Throws<ArgumentException>(() => new GoogleDriveInst().Login("robot@example.com", "0BADC0FFEE", Scopes, "tests", WFGoogleDriveScope.DEFAULT_TO));
             Assert.Contains("0BADC0FFEE", e.Message);
         }
 
